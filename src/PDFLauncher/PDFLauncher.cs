@@ -148,7 +148,7 @@ namespace PDFLauncher
         {
             using (WebClient Client = new WebClient())
             {
-                Client.DownloadFile("https://www.synofen.co.za/SMBWebService/PDF/" + name + ".pdf", date + name + ".pdf");
+                Client.DownloadFile((Environment.GetEnvironmentVariable("PDFLAUNCHER_PDF_URL") ?? "https://www.synofen.co.za/SMBWebService/PDF/") + name + ".pdf", date + name + ".pdf");
             }
 
             ProcessStartInfo info = new ProcessStartInfo();
