@@ -57,8 +57,9 @@ namespace HiQPdf
             using (Bitmap shot = new Bitmap(new MemoryStream(Chromium.Render("", html, output, "png", BrowserWidth, HtmlLoadedTimeout))))
             {
                 // the screenshot is as tall as the window: cut the empty rows below the page
+                Color background = shot.GetPixel(0, shot.Height - 1);
                 int height = shot.Height, x = 0;
-                while (height > 1 && shot.GetPixel(x, height - 1) == shot.GetPixel(0, shot.Height - 1))
+                while (height > 1 && shot.GetPixel(x, height - 1) == background)
                     if (++x == shot.Width) { x = 0; height--; }
                 return new Image[] { shot.Clone(new Rectangle(0, 0, shot.Width, height), shot.PixelFormat) };
             }
