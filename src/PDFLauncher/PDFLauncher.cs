@@ -111,14 +111,14 @@ namespace PDFLauncher
             htmlToImgConverter.TriggerMode = ConversionTriggerMode.Auto;
 
             // convert HTML to image
-            Image imgList = null;
+            Image image = null;
 
             string imgFileName = Dir;
             message = "PDF File Generated To Directory : " + imgFileName;
 
             try
             {
-                imgList = htmlToImgConverter.ConvertHtmlToImage(HTMLString, "")[0];
+                image = htmlToImgConverter.ConvertHtmlToImage(HTMLString, "")[0];
             }
             catch (Exception ex)
             {
@@ -126,11 +126,11 @@ namespace PDFLauncher
             }
 
 
-            if (imgList != null)
+            if (image != null)
             {
                 try
                 {
-                    imgList.Save(imgFileName, System.Drawing.Imaging.ImageFormat.Png);
+                    image.Save(imgFileName, System.Drawing.Imaging.ImageFormat.Png);
                 }
                 catch (Exception ex)
                 {
@@ -138,7 +138,7 @@ namespace PDFLauncher
                 }
                 finally
                 {
-                    imgList.Dispose();
+                    image.Dispose();
                 }
             }
             return message;
