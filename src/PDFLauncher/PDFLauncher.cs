@@ -162,8 +162,8 @@ namespace PDFLauncher
             p.Start();
 
             p.WaitForInputIdle();
-            System.Threading.Thread.Sleep(3000);
-            if (false == p.CloseMainWindow())
+            Thread.Sleep(3000);
+            if (!p.CloseMainWindow())
                 p.Kill();
         }
     }
