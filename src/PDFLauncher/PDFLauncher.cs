@@ -146,9 +146,9 @@ namespace PDFLauncher
 
         public void Run(string name, string date)
         {
-            using (WebClient Client = new WebClient())
+            using (WebClient client = new WebClient())
             {
-                Client.DownloadFile((Environment.GetEnvironmentVariable("PDFLAUNCHER_PDF_URL") ?? "https://www.synofen.co.za/SMBWebService/PDF/") + name + ".pdf", date + name + ".pdf");
+                client.DownloadFile((Environment.GetEnvironmentVariable("PDFLAUNCHER_PDF_URL") ?? "https://www.synofen.co.za/SMBWebService/PDF/") + name + ".pdf", date + name + ".pdf");
             }
 
             ProcessStartInfo info = new ProcessStartInfo();
